@@ -53,7 +53,14 @@ namespace EVDEFEN.GDR.UI
             {
                 if (proxy != null)
                 {
-                    proxy.Abort();
+                    try
+                    {
+                        proxy.Abort();
+                    }
+                    catch (System.Exception)
+                    {
+                        // Mono's ClientBase.Abort connects again when the first connection failed.
+                    }
                 }
 
                 LogManager.LogError("wcf call to service failed", ex);
