@@ -31,8 +31,9 @@ public class Tests
         var id = Guid.NewGuid();
         LogManager.Log("message " + id);
         LogManager.LogError("failure " + id, new InvalidOperationException("boom"));
-        Assert.Contains(" INFO message " + id, LogText());
-        Assert.Contains(" ERROR failure " + id + " System.InvalidOperationException: boom", LogText());
+        var log = LogText();
+        Assert.Contains(" INFO message " + id, log);
+        Assert.Contains(" ERROR failure " + id + " System.InvalidOperationException: boom", log);
     }
 
     [Fact]

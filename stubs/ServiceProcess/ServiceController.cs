@@ -23,7 +23,7 @@ namespace System.ServiceProcess
 
         private string PidFile => Path.Combine(Folder, ServiceName + ".pid");
 
-        public ServiceControllerStatus Status => Process() != null ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
+        public ServiceControllerStatus Status => RunningProcess() != null ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
 
         public static ServiceController[] GetServices() => string.IsNullOrEmpty(Folder) ? new ServiceController[0]
             : Directory.GetFiles(Folder, "*.exe").Select(f => new ServiceController(Path.GetFileNameWithoutExtension(f))).ToArray();
@@ -31,11 +31,11 @@ namespace System.ServiceProcess
         public void Start()
         {
             var exe = Path.Combine(Folder, ServiceName + ".exe");
-            var process = Diagnostics.Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
+            var process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
             File.WriteAllText(PidFile, process.Id.ToString());
         }
 
-        public void Stop() => Process()?.Kill();
+        public void Stop() => RunningProcess()?.Kill();
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
         {
@@ -47,11 +47,11 @@ namespace System.ServiceProcess
             }
         }
 
-        private Process Process()
+        private Process RunningProcess()
         {
             try
             {
-                var process = Diagnostics.Process.GetProcessById(int.Parse(File.ReadAllText(PidFile)));
+                var process = Process.GetProcessById(int.Parse(File.ReadAllText(PidFile)));
                 return process.HasExited ? null : process;
             }
             catch (Exception)
