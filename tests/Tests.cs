@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using EVDEFEN.GDR.Common;
 using EVDEFEN.GDR.Common.WCF;
 using EVDEFEN.GDR.UI;
+using EVDEFEN.GDR.UI.WCF;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -100,6 +101,13 @@ public class Tests
             Assert.False(menu.Items[1].Enabled);
             ui.UpdateCompleted();
             Application.DoEvents();
+            Assert.True(menu.Items[1].Enabled);
+
+            // A call that runs on the menu's own thread.
+            var service = new UIService(pi);
+            service.UpdateInProgress();
+            Assert.False(menu.Items[1].Enabled);
+            service.UpdateCompleted();
             Assert.True(menu.Items[1].Enabled);
         }
     }

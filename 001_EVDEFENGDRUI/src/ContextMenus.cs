@@ -73,8 +73,10 @@ namespace EVDEFEN.GDR.UI
             if (!isAboutLoaded)
             {
                 isAboutLoaded = true;
-                var aboutBox = new AboutBox();
-                aboutBox.ShowDialog();
+                using (var aboutBox = new AboutBox())
+                {
+                    aboutBox.ShowDialog();
+                }
                 isAboutLoaded = false;
             }
         }

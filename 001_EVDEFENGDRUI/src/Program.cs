@@ -37,7 +37,14 @@ namespace EVDEFEN.GDR.UI
                     else if (sc.Status == ServiceControllerStatus.Stopped || sc.Status == ServiceControllerStatus.Paused)
                     {
                         var timeout = TimeSpan.FromSeconds(10);
-                        sc.Start();
+                        if (sc.Status == ServiceControllerStatus.Paused)
+                        {
+                            sc.Continue();
+                        }
+                        else
+                        {
+                            sc.Start();
+                        }
                         sc.WaitForStatus(ServiceControllerStatus.Running, timeout);
                         LogManager.Log("Started Alsarix Ghost Device Removal Utility from tray icon.");
                         displayIcon = true;
@@ -60,9 +67,9 @@ namespace EVDEFEN.GDR.UI
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // ignore errors here
+                LogManager.LogError("Failed to start the tray icon", ex);
             }
         }
 

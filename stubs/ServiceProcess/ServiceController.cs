@@ -35,6 +35,9 @@ namespace System.ServiceProcess
             File.WriteAllText(PidFile, process.Id.ToString());
         }
 
+        // This stand-in never pauses a service, so there is none to continue.
+        public void Continue() => throw new InvalidOperationException(ServiceName + " is not paused");
+
         public void Stop() => RunningProcess()?.Kill();
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)

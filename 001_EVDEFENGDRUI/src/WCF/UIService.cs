@@ -31,6 +31,7 @@ namespace EVDEFEN.GDR.UI.WCF
                 else
                 {
                     Common.LogManager.LogDebug("invoke not required");
+                    processIcon.ni.ContextMenuStrip.Items[1].Enabled = true;
                 }
             }
             catch (Exception ex)
@@ -54,6 +55,7 @@ namespace EVDEFEN.GDR.UI.WCF
                 else
                 {
                     Common.LogManager.LogDebug("invoke not required");
+                    processIcon.ni.ContextMenuStrip.Items[1].Enabled = false;
                 }
             }
             catch (Exception ex)
