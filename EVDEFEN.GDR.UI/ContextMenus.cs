@@ -25,8 +25,7 @@ namespace EVDEFEN.GDR.UI
             menu.Items.Add(item);
 
             // Separator.
-            var seperator = new ToolStripSeparator();
-            menu.Items.Add(seperator);
+            menu.Items.Add(new ToolStripSeparator());
 
             item = new ToolStripMenuItem();
             item.Text = "Exit";
