@@ -82,17 +82,17 @@ namespace EVDEFEN.GDR.UI
             {
                 if (host == null)
                 {
-                    var baseAddress1 = new Uri("net.tcp://localhost:34345/AlsarixGDR.UI");
+                    var baseAddress = new Uri("net.tcp://localhost:34345/AlsarixGDR.UI");
                     host = new ServiceHost(new UIService(pi));
                     // Configuration in code.
                     const SecurityMode USE_SECURITY_MODE = SecurityMode.None;
 
-                    var binding1 = new NetTcpBinding();
-                    binding1.Security.Mode = USE_SECURITY_MODE;
-                    binding1.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
-                    binding1.Security.Transport.ProtectionLevel = System.Net.Security.ProtectionLevel.None;
-                    binding1.Security.Message.ClientCredentialType = MessageCredentialType.None;
-                    host.AddServiceEndpoint(typeof(IUIService), binding1, baseAddress1);
+                    var binding = new NetTcpBinding();
+                    binding.Security.Mode = USE_SECURITY_MODE;
+                    binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+                    binding.Security.Transport.ProtectionLevel = System.Net.Security.ProtectionLevel.None;
+                    binding.Security.Message.ClientCredentialType = MessageCredentialType.None;
+                    host.AddServiceEndpoint(typeof(IUIService), binding, baseAddress);
                 }
 
                 host.Open();
