@@ -4,7 +4,7 @@ using System.ServiceModel;
 namespace EVDEFEN.GDR.Common.WCF
 {
     /// <summary>
-    /// Contract the interface calls on the service; ProtectionLevel.None means messages are neither
+    /// Contract the tray program calls on the service; ProtectionLevel.None means messages are neither
     /// signed nor encrypted.
     /// </summary>
     [ServiceContract(ProtectionLevel = ProtectionLevel.None)]

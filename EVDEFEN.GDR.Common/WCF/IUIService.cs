@@ -4,7 +4,7 @@ using System.ServiceModel;
 namespace EVDEFEN.GDR.Common.WCF
 {
     /// <summary>
-    /// Contract the service calls on the interface; ProtectionLevel.None leaves these notifications
+    /// Contract the service calls on the tray program; ProtectionLevel.None leaves these notifications
     /// unsigned and unencrypted.
     /// </summary>
     [ServiceContract(ProtectionLevel = ProtectionLevel.None)]
